@@ -48,6 +48,8 @@ public class GPManager : MonoBehaviour
     private static GPManager _instance;
     public static float LastBackBtnClickTime;
     public static System.Action<bool, bool> CloudComplete = null;
+    // The NTP server that NtpTime asks.
+    public static string NtpHost = "pool.ntp.org";
 
     public static GPManager Instance
     {
@@ -458,7 +460,7 @@ public class GPManager : MonoBehaviour
             // Setting the Leap Indicator, Version Number and Mode values
             ntpData[0] = 0x1B; // LI = 0 (no warning), VN = 3, Mode = 3 (Client Mode)
 
-            IPAddress[] addresses = Dns.GetHostEntry("pool.ntp.org").AddressList;
+            IPAddress[] addresses = Dns.GetHostEntry(NtpHost).AddressList;
 
             // The UDP port number assigned to NTP is 123
             IPEndPoint ipEndPoint = new IPEndPoint(addresses[0], 123);
