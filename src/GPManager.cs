@@ -48,6 +48,8 @@ public class GPManager : MonoBehaviour
     private static GPManager _instance;
     public static float LastBackBtnClickTime;
     public static System.Action<bool, bool> CloudComplete = null;
+    // Time.realtimeSinceStartup at the last cloud save.
+    private float LastSaveTime;
     // The NTP server that NtpTime asks.
     public static string NtpHost = "pool.ntp.org";
 
@@ -206,9 +208,11 @@ public class GPManager : MonoBehaviour
             byte[] savedData = SecurityPlayerPrefs.ExtractBinary();
 
             ISavedGameClient savedGameClient = PlayGamesPlatform.Instance.SavedGame;
-            // Played time is set to the current time of day, so the conflict rule compares clock
-            // times rather than real play time.
-            SavedGameMetadataUpdate updatedMetadata = new SavedGameMetadataUpdate.Builder().WithUpdatedPlayedTime(DateTime.Now.TimeOfDay)
+            // Played time is the opened copy's total plus this session's play since the last save,
+            // so the conflict rule keeps the copy played longest.
+            TimeSpan playedTime = game.TotalTimePlayed + TimeSpan.FromSeconds(Time.realtimeSinceStartup - LastSaveTime);
+            LastSaveTime = Time.realtimeSinceStartup;
+            SavedGameMetadataUpdate updatedMetadata = new SavedGameMetadataUpdate.Builder().WithUpdatedPlayedTime(playedTime)
             .WithUpdatedDescription("Saved game at " + DateTime.Now).Build();
 
             savedGameClient.CommitUpdate(game, updatedMetadata, savedData, OnSavedGameWritten);
@@ -426,7 +430,7 @@ public class GPManager : MonoBehaviour
                 SecurityPlayerPrefs.Save();
             }
             // 네트워크 시간과 날짜가 3일 이상 차이 나면 막는다.
-            if (localtime / 100 - payloadNTP / 100 >= 3)
+            if (ToIntDate(DateTime.Now.AddDays(-3)) / 100 >= payloadNTP / 100)
             {
                 return false;
             }
@@ -466,15 +470,16 @@ public class GPManager : MonoBehaviour
             IPEndPoint ipEndPoint = new IPEndPoint(addresses[0], 123);
             // NTP uses UDP
 
-            Socket socket = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
+            using (Socket socket = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp))
+            {
+                socket.Connect(ipEndPoint);
+                // Receive blocks the calling thread for up to one second when no reply comes.
+                socket.ReceiveTimeout = 1000;
 
-            socket.Connect(ipEndPoint);
-            // Receive blocks the calling thread for up to one second when no reply comes.
-            socket.ReceiveTimeout = 1000;
-
-            socket.Send(ntpData);
-            socket.Receive(ntpData);
-            socket.Close();
+                socket.Send(ntpData);
+                socket.Receive(ntpData);
+                socket.Close();
+            }
 
 
             //Offset to get to the "Transmit Timestamp" field (time at which the reply 

@@ -124,7 +124,7 @@ namespace GooglePlayGames
     {
         public string Filename { get; set; }
         public string Description;
-        public TimeSpan TotalTimePlayed;
+        public TimeSpan TotalTimePlayed { get; set; }
         public byte[] Data;
     }
 }
@@ -180,6 +180,7 @@ namespace GooglePlayGames.BasicApi.SavedGame
     public interface ISavedGameMetadata
     {
         string Filename { get; }
+        TimeSpan TotalTimePlayed { get; }
     }
 
     public class SavedGameMetadataUpdate

@@ -58,6 +58,15 @@ namespace UnityEngine
         }
     }
 
+    public static class Time
+    {
+        // Seconds since the process started.
+        public static float realtimeSinceStartup
+        {
+            get { return (float)(DateTime.Now - System.Diagnostics.Process.GetCurrentProcess().StartTime).TotalSeconds; }
+        }
+    }
+
     public static class Social
     {
         // Set by a platform's Activate.

@@ -1,7 +1,10 @@
 using System;
 using System.Collections.Generic;
 using GooglePlayGames;
+using GooglePlayGames.BasicApi;
+using GooglePlayGames.BasicApi.SavedGame;
 using TileTK;
+using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
@@ -53,13 +56,24 @@ public class GPManagerTests
         GPManager.Login(null);
         List<string> answers = new List<string>();
         SecurityPlayerPrefs.SetInt("Gold", 300);
+        // Another device saved 30 hours of play.
+        ISavedGameClient cloud = PlayGamesPlatform.Instance.SavedGame;
+        ISavedGameMetadata copy = null;
+        cloud.OpenWithAutomaticConflictResolution(GPManager.savefilename, DataSource.ReadCacheOrNetwork,
+            ConflictResolutionStrategy.UseLongestPlaytime, (status, game) => copy = game);
+        cloud.CommitUpdate(copy, new SavedGameMetadataUpdate.Builder().WithUpdatedPlayedTime(TimeSpan.FromHours(30)).Build(),
+            new byte[0], (status, game) => { });
 
         manager.SaveToCloud((isSave, success) => answers.Add(isSave + "," + success));
+        cloud.OpenWithAutomaticConflictResolution(GPManager.savefilename, DataSource.ReadCacheOrNetwork,
+            ConflictResolutionStrategy.UseLongestPlaytime, (status, game) => copy = game);
         SecurityPlayerPrefs.SetInt("Gold", 5);
         SceneManager.LoadScene("Game");
         manager.LoadFromCloud((isSave, success) => answers.Add(isSave + "," + success));
 
         Assert.Equal(new[] { "True,True" }, answers);
+        // The save adds this session's play to the copy's played time.
+        Assert.InRange(copy.TotalTimePlayed, TimeSpan.FromHours(30), TimeSpan.FromHours(30) + TimeSpan.FromSeconds(Time.realtimeSinceStartup));
         Assert.Equal(300, SecurityPlayerPrefs.GetInt("Gold", 0));
         Assert.Equal("Logo", SceneManager.GetActiveScene().name);
     }
