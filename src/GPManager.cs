@@ -500,17 +500,7 @@ public class GPManager : MonoBehaviour
                 ((ulong)ntpData[serverReplyTime + 6] << 8) |
                 ((ulong)ntpData[serverReplyTime + 7]);
 
-            //Convert From big-endian to little-endian
-            ulong milliseconds =
-                (((((ulong)ntpData[serverReplyTime] << 24) |
-                   ((ulong)ntpData[serverReplyTime + 1] << 16) |
-                   ((ulong)ntpData[serverReplyTime + 2] << 8) |
-                   ((ulong)ntpData[serverReplyTime + 3])) * 1000ul))
-                   +
-                (((((ulong)ntpData[serverReplyTime + 4] << 24) |
-                    ((ulong)ntpData[serverReplyTime + 5] << 16) |
-                    ((ulong)ntpData[serverReplyTime + 6] << 8) |
-                    (ulong)ntpData[serverReplyTime + 7])) * 1000ul / 0x100000000ul);
+            ulong milliseconds = (intPart * 1000ul) + (fractPart * 1000ul / 0x100000000ul);
 
             //**UTC** time                                                                                                                                                     
             DateTime networkDateTime = (new DateTime(1900, 1, 1)).AddMilliseconds((long)milliseconds);
